@@ -79,7 +79,7 @@ namespace DRAVEVIO.PCM.DRCON
 		public DRState State
 		{
 			get { return this.state; }
-			set { this.state = value;}
+			set { this.state = value; this.cw = value.CommunicationWrapper; }
 		}
         
 		public string ActiveRecordID

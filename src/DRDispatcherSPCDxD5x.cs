@@ -107,6 +107,9 @@ namespace DRAVEVIO.PCM.DRCON
 
 		public override void UploadIEDRecordings(DRState state, string strSavePath)
 		{
+			this.State = state;
+			this.RecordingPath = strSavePath;
+			this.Upload();
 		}
 
 		public override void UploadIEDRecordings(DRState state, ArrayList alRecordingIds, string strSavePath)
