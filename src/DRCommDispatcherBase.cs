@@ -155,6 +155,13 @@ namespace DRAVEVIO.PCM.DRCON
 			//Get the done files
 			new PCMToolMessage("Save entered, getting files", Category.Debug);
 
+			// The caller's software name and version go into the info file; where none was set,
+			// the recording keeps its own.
+			if (this.softwareName != null)
+				this.comtrade.SoftwareName = this.softwareName;
+			if (this.softwareVersion != null)
+				this.comtrade.SoftwareVersion = this.softwareVersion;
+
 			datafile = this.comtrade.getDataFile();
 			configFile = this.comtrade.getConfigFile();
 			infoFile = this.comtrade.GetInfoFile();

@@ -28,8 +28,8 @@ namespace DRAVEVIO.PCM.DRCON
 		public const int TASK_SAMPLES = 40;
 
 		/// <summary>
-		/// Count of analog samples read from each data string. It stays 0 unless something outside
-		/// this file sets it, and then decodeData reads only the digital sample.
+		/// Count of analog samples read from each data string: the analog channels that
+		/// defineChannels adds.
 		/// </summary>
 		protected int analogChannelCount = 0;
 		protected int cycleCount = 0;			// number of read data cycles
@@ -154,18 +154,17 @@ namespace DRAVEVIO.PCM.DRCON
 		{
 			// Recording ID one represents the last high load duration
 			// recording in SPCD6D5x.
-			if (idList.Count > 1 || (int)idList[0] != 1)
+			if (idList.Count != 1 || (int)idList[0] != 1)
 				return;
 
-			// Reuses the job array from the last upload, so pdata must already be allocated before
-			// this runs.
+			pdata = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription[1];
 			pdata[0] = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V246", "0");
 
-			// Handlers are cleared so that this read completes without starting the upload
+			// Handlers are cleared so that this write completes without starting the upload
 			// callbacks.
 			cw.PCMParameterJobReadyEventHandler = null;
 			cw.PCMParameterJobStatusEventHandler = null;
-			cw.StartParameterReadJob(pdata, DRAVEVIO.PCM.PCMInterfaces.Communication.ParameterJobControl.Wait);
+			cw.StartParameterWriteJob(pdata, DRAVEVIO.PCM.PCMInterfaces.Communication.ParameterJobControl.Wait);
 		}
 
 		protected virtual void defineChannels()
@@ -298,6 +297,7 @@ namespace DRAVEVIO.PCM.DRCON
 			comtrade = new COMTRADEData();
 			comtrade.COMTRADEDataFileType = DataFileType.ASCIIFile;
 			defineChannels();
+			analogChannelCount = comtrade.AnalogChannelCount;
 			// we have to read at least two parameters to retrieve all data:
 			// V247 and V248
 			currentParameter = pdV247;
@@ -437,8 +437,11 @@ namespace DRAVEVIO.PCM.DRCON
 				if (data[0].Value != null && ((string)data[0].Value).Length > 0)
 					decodeData((string)data[0].Value);
 				else
+				{
 					// no further data found, data acquisition completed
 					removeRecording();
+					return;
+				}
 
 			}
 			// recurring call
@@ -450,7 +453,7 @@ namespace DRAVEVIO.PCM.DRCON
 			// Per the DeleteRecordings remark, writing V246=0 removes the single stored recording.
 			pdata[0] = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V246", "0");
 			cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(removeRecordingReady);
-			cw.StartParameterReadJob(pdata, ParameterJobControl.Wait);
+			cw.StartParameterWriteJob(pdata, ParameterJobControl.Wait);
 		}
 		
 		protected void removeRecordingReady(ParameterJobStatus status, PCMParameterDescription[] data)
@@ -516,7 +519,7 @@ namespace DRAVEVIO.PCM.DRCON
 		/// regarded to be analog samples. The last one contains digital
 		/// information.
 		/// </summary>
-		/// <param name="str">Encoded data, each sample has two digits in
+		/// <param name="str">Encoded data, each sample has four digits in
 		/// hexadecimal format, e.g. 0xABCD</param>
 		protected void decodeData(string str)
 		{
@@ -526,22 +529,19 @@ namespace DRAVEVIO.PCM.DRCON
 			int linSample;
 
 			pos = 0;
-			for (i = 1; i <= analogChannelCount; i++)
+			for (i = 0; i < analogChannelCount; i++)
 			{
-				// Each sample takes two hexadecimal characters. The string must hold at least
-				// analogChannelCount+1 pairs, or ToString throws.
-				sample = Int16.Parse(temp.ToString(pos, 2),
+				// Each sample takes four hexadecimal characters. The string must hold at least
+				// analogChannelCount+1 of them, or ToString throws.
+				sample = Int16.Parse(temp.ToString(pos, 4),
 					System.Globalization.NumberStyles.HexNumber);
-				// Only the low 8 bits are filled from two hex digits, so the exponent field (bits
-				// 11..15) is always 0 here.
 				linSample = convertSample(sample); // sample
-				// Analog channels are numbered from 1, matching the ChannelNumber values in
-				// defineChannels.
+				// AddAnalogSample takes the 0-based index into the channel list.
 				comtrade.AddAnalogSample(i, linSample);
-				pos += 2;
+				pos += 4;
 			}
 			// digital sample
-			decodeDigitalSample(Int16.Parse(temp.ToString(pos, 2),
+			decodeDigitalSample(Int16.Parse(temp.ToString(pos, 4),
 				System.Globalization.NumberStyles.HexNumber));
 		}
 	}
