@@ -543,12 +543,11 @@ namespace DRAVEVIO.PCM.DRCON
 					
 					for (i = 0; i < sequenceCount; i++)
 					{
-						// In the binary form, numbering starts at 0 and the time advances before
-						// it is written, so the first record shows one interval. This differs from
-						// the ASCII rows.
-						bw.Write (i);
-						timeStamp += timeInterval;
+						// As in the ASCII rows, sample numbers start at 1 and the first
+						// timestamp is 0 because the time advances after it is written.
+						bw.Write (i + 1);
 						bw.Write ((int)(timeStamp + 0.5));
+						timeStamp += timeInterval;
 						
 						//First write analog values
 						for (j = 0; j < analogChannels.Count; j++)

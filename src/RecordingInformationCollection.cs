@@ -79,7 +79,7 @@ namespace DRAVEVIO.PCM.DRCON
 		}
 
 		/// <summary>
-		/// Rows are added on every call to the cached table, so calling twice duplicates all rows.
+		/// Fills the cached table anew on every call: one row for each item.
 		/// </summary>
 		public DataTable GetDataTable()
 		{
@@ -103,6 +103,7 @@ namespace DRAVEVIO.PCM.DRCON
 				}
 			}
 			// for each recordingInfo object create a row
+			dataTable.Clear();
 			foreach (IRecordingInformation recordingInfomation in List)
 				recordingInfomation.CreateDataTableRows(dataTable);
 
