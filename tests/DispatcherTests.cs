@@ -112,6 +112,7 @@ namespace DRAVEVIO.PCM.DRCON.Tests
 			Assert.Equal(new object[] { "V246=0" }, this.wrapper.Writes.ToArray());
 
 			this.dispatcher(Recording).DeleteRecordings(new ArrayList { 2 });
+			Assert.Empty(this.wrapper.Writes);
 			this.dispatcher(Recording).DeleteRecordings(new ArrayList());
 			Assert.Empty(this.wrapper.Writes);
 		}
