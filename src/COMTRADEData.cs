@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections;
+using System.Globalization;
 using System.Text;
 
 using DRAVEVIO.PCM.PCMInterfaces;
@@ -387,9 +388,8 @@ namespace DRAVEVIO.PCM.DRCON
 				}
 			}
 
-			// The number is formatted with the current culture. saveData switches the decimal
-			// separator to '.' before calling this.
-			line = this.lineFrequency.ToString() + "\r\n";
+			// The numbers take a '.' decimal point whatever the culture.
+			line = this.lineFrequency.ToString(CultureInfo.InvariantCulture) + "\r\n";
 			cfgFile.Append(line);
 			//Number of SampleRates
 			line = sampleRates.Count + "\r\n";
@@ -403,7 +403,7 @@ namespace DRAVEVIO.PCM.DRCON
 				// and throws here.
 				for (chCount = 0; chCount < sampleRates.Count; chCount++)
 				{
-					line = sampleRates[chCount].ToString() + "," + 
+					line = Convert.ToString(sampleRates[chCount], CultureInfo.InvariantCulture) + "," + 
 						endSamples[chCount].ToString() + "\r\n";
 					cfgFile.Append (line);
 				}
@@ -411,7 +411,7 @@ namespace DRAVEVIO.PCM.DRCON
 			else
 			{
 				//This is a fix for the current implementation with no sample rate changing
-				line = sampleRates[0].ToString() + "," + 
+				line = Convert.ToString(sampleRates[0], CultureInfo.InvariantCulture) + "," + 
 					((AnalogChannel)analogChannels[0]).Samples.Count + "\r\n";
 				cfgFile.Append (line);
 			}
@@ -436,7 +436,7 @@ namespace DRAVEVIO.PCM.DRCON
 				default:
 					break;
 			}
-			line = this.timeMultiplication + "\r\n";
+			line = this.timeMultiplication.ToString(CultureInfo.InvariantCulture) + "\r\n";
 			cfgFile.Append (line);
 
 			

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 
 namespace DRAVEVIO.PCM.DRCON
 {
@@ -295,12 +296,14 @@ namespace DRAVEVIO.PCM.DRCON
 			
 			// The fields are written in the order the configuration file expects for an analog
 			// channel line, and the line ends with CRLF because getConfigFile appends it without
-			// adding a separator.
+			// adding a separator. The numbers take a '.' decimal point whatever the culture.
 			str = base.ToString() + "," + this.unit + 
-				"," + this.channelMultiplier + "," + this.channelOffset + 
-				"," + this.timeSkew + "," + this.minValue + 
-				"," + this.maxValue + "," + this.primaryFactor + 
-				"," + this.secondaryFactor + "," + this.scalingIdentifier + 
+				"," + this.channelMultiplier.ToString(CultureInfo.InvariantCulture) +
+				"," + this.channelOffset.ToString(CultureInfo.InvariantCulture) + 
+				"," + this.timeSkew.ToString(CultureInfo.InvariantCulture) + "," + this.minValue + 
+				"," + this.maxValue + "," + this.primaryFactor.ToString(CultureInfo.InvariantCulture) + 
+				"," + this.secondaryFactor.ToString(CultureInfo.InvariantCulture) +
+				"," + this.scalingIdentifier + 
 				"\r\n";
 			return str;
 		}

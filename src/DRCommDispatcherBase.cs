@@ -147,8 +147,9 @@ namespace DRAVEVIO.PCM.DRCON
 			DateTime timePlusId;
 			int count;
 			
-            // Change decimal formatting from ',' to '.' 
-            CultureInfo ci = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
+            // Change decimal formatting from ',' to '.' while the files are made
+            CultureInfo callerCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            CultureInfo ci = (CultureInfo)callerCulture.Clone();
             ci.NumberFormat.NumberDecimalSeparator = ".";
             Thread.CurrentThread.CurrentCulture = ci;
 
@@ -165,12 +166,17 @@ namespace DRAVEVIO.PCM.DRCON
 			datafile = this.comtrade.getDataFile();
 			configFile = this.comtrade.getConfigFile();
 			infoFile = this.comtrade.GetInfoFile();
+			Thread.CurrentThread.CurrentCulture = callerCulture;
 			
 			//Tell us if this did not work...
 			if ((datafile != null) && (configFile != null) && (infoFile != null))
 				new PCMToolMessage("Got all files", Category.Debug);
 			else
+			{
+				// Nothing is saved, and the saved event is not raised.
 				new PCMToolMessage("One of the files was null", Category.Debug);
+				return;
+			}
 
 			//Set the filenames if empty or null
 			if ((this.recordingPath == null) || (this.recordingPath == ""))

@@ -401,6 +401,8 @@ namespace DRAVEVIO.PCM.DRCON
 				Thread.Sleep(100);
 				readInformation();
 			}
+			else
+				sendStatus(DRJobStatus.Failed);
 		}
 		
 

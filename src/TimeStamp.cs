@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace DRAVEVIO.PCM.DRCON
 {
@@ -164,7 +165,7 @@ namespace DRAVEVIO.PCM.DRCON
 				+ year + ","
 				+ hour.ToString("00") + ":"
 				+ minutes.ToString("00") + ":"
-				+ seconds.ToString("00.000000") + "\r\n";
+				+ seconds.ToString("00.000000", CultureInfo.InvariantCulture) + "\r\n";
 			return buffer;
 		}
 	}

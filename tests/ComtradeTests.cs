@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -94,6 +95,34 @@ namespace DRAVEVIO.PCM.DRCON.Tests
 				+ "         2,      1000,  -200,     2" + digitalRow(16)
 				+ "         3,      2000,   300,    -3" + digitalRow(15),
 				text(c.getDataFile()));
+		}
+
+		[Fact]
+		public void ConfigFileKeepsDecimalPointsUnderCommaCulture()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				COMTRADEData c = data(DataFileType.ASCIIFile);
+				AnalogChannel a = new AnalogChannel();
+				a.ChannelID = "A3";
+				a.ChannelNumber = 3;
+				a.ChannelMultiplier = 0.5;
+				a.TimeSkew = 2.5;
+				c.AddChannel(a);
+				c.LineFrequency = 16.7;
+				c.TimeMultiplication = 0.5;
+
+				string cfg = text(c.getConfigFile());
+				Assert.Contains("\r\n3,A3,,,,0.5,0,2.5,0,0,1,1,P\r\n", cfg);
+				Assert.EndsWith("\r\n16.7\r\n1\r\n1000,3\r\n15/3/2024,10:20:30.500000\r\n"
+					+ "15/3/2024,10:20:30.500000\r\nASCII\r\n0.5\r\n", cfg);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
