@@ -499,10 +499,10 @@ namespace DRAVEVIO.PCM.DRCON
                     	                        for (j = 0; j < analogChannels.Count; j++)
                                                         {
                                                         sb.Append(',');
-                                                        AnalogChannel newChannel = (AnalogChannel)analogChannels[j];
+                                                        AnalogChannel analogChannel = (AnalogChannel)analogChannels[j];
                                                         // Every channel is read at index i, so a channel
                                                         // shorter than the first analog channel throws here.
-                                                        tempStr = string.Format("{0,6:G}", newChannel.Samples[(int)i]);
+                                                        tempStr = string.Format("{0,6:G}", analogChannel.Samples[(int)i]);
                                                         sb.Append(tempStr);
                                                 }
                                                 for (j = 0; j < digitalChannels.Count; j++)
@@ -552,13 +552,13 @@ namespace DRAVEVIO.PCM.DRCON
 						//First write analog values
 						for (j = 0; j < analogChannels.Count; j++)
 						{
-							AnalogChannel newChannel = (AnalogChannel)analogChannels[j];
+							AnalogChannel analogChannel = (AnalogChannel)analogChannels[j];
 							//Write sample as 2 bytes regarding its sign.
-							bw.Write ((short)(int)newChannel.Samples[(int) i]);
+							bw.Write ((short)(int)analogChannel.Samples[(int) i]);
 						}
 						//Write digital values, ...	first we construct a 16 bit digital sample
 						//bits indicate true|false -> 1|0
-						int kk = 0;
+						int bitCount = 0;
 						mask = 0x0001;
 						digitalSample = 0;
 						for (j = 0; j < digitalChannels.Count; j++)
@@ -567,21 +567,21 @@ namespace DRAVEVIO.PCM.DRCON
 							// 16 of word j / 16.
 							if ((int)((DigitalChannel)digitalChannels[j]).Samples[(int) i] != 0)
 								digitalSample |= mask;
-							kk++;
+							bitCount++;
 							// After 16 bits the word is written and the mask is reset for the next
 							// group of channels.
-							if (kk > 15)
+							if (bitCount > 15)
 							{
 								bw.Write (digitalSample);
 								mask = 0x0001;
 								digitalSample = 0;
-								kk = 0;
+								bitCount = 0;
 							}
 							else
 								mask <<= 1;
 						}
 						//Write last sample if there was any
-						if (kk > 0)
+						if (bitCount > 0)
 							bw.Write (digitalSample);
 					}
 					dataFile.Bytes = bytes;

@@ -143,8 +143,8 @@ namespace DRAVEVIO.PCM.DRCON
 		{
 			PCMFileDescription datafile, configFile, infoFile;
 			string candidateName, datePart;
-			string filePlusExtension = null;
-			DateTime timePlusId;
+			string fileName = null;
+			DateTime now;
 			int count;
 			
             // Change decimal formatting from ',' to '.' while the files are made
@@ -186,11 +186,11 @@ namespace DRAVEVIO.PCM.DRCON
 				(this.recordingName == "")) )
 			{
 				//Get current time and build the file name
-				timePlusId = DateTime.Now;
+				now = DateTime.Now;
 				// The generated name is yyMMdd plus a two-digit counter from 01 to 99. For
 				// example, the third recording on a given day gets a name like 24031503.
-				datePart = (timePlusId.Year % 100).ToString("00") +
-				timePlusId.Month.ToString("00") + timePlusId.Day.ToString("00");
+				datePart = (now.Year % 100).ToString("00") +
+				now.Month.ToString("00") + now.Day.ToString("00");
 				
 				//Get the filename
 				string path = this.recordingPath;
@@ -202,17 +202,17 @@ namespace DRAVEVIO.PCM.DRCON
 					if (!File.Exists (Path.Combine(path,candidateName +
 						".dat")))
 					{
-						filePlusExtension = candidateName;
+						fileName = candidateName;
 						break;
 					}
 				}
 				// If all 99 names are taken, the files keep their default names and are saved
 				// under those.
-				if (filePlusExtension != null)
+				if (fileName != null)
 				{
-					datafile.Name = filePlusExtension + ".dat";
-					configFile.Name = filePlusExtension + ".cfg";
-					infoFile.Name = filePlusExtension + ".inf";
+					datafile.Name = fileName + ".dat";
+					configFile.Name = fileName + ".cfg";
+					infoFile.Name = fileName + ".inf";
 				}
 			}
 			else

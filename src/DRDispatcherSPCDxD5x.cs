@@ -477,7 +477,7 @@ namespace DRAVEVIO.PCM.DRCON
 		protected void decodeInformation(string str)
 		{
 			TimeStamp dateTime;
-			UInt16 o3, df;
+			UInt16 flags, df;
 			int i, startPos;
 			string[] values;
 			char[] sep = {'-', ' ', '.', ';'};
@@ -495,14 +495,14 @@ namespace DRAVEVIO.PCM.DRCON
 			dateTime.Minutes = Int32.Parse(values[4]);
 			dateTime.Seconds = Int32.Parse(values[5])
 				+ Int32.Parse(values[6])/(decimal)SCALING_FACTOR;
-			o3 = UInt16.Parse(values[7],
+			flags = UInt16.Parse(values[7],
 				System.Globalization.NumberStyles.HexNumber);
 			df = 1;
 			startPos = -1;
 			// Leaves the highest set bit. For example 0x0012 gives startPos 4. A value of 0 leaves
 			// TriggeringChannelD unchanged.
 			for (i = 0; i < 16 ; i++)
-				if (((df << i) & o3) != 0)
+				if (((df << i) & flags) != 0)
 					startPos = i;
 			if (startPos != -1)
 				// at least one direct trip contact was set between fault

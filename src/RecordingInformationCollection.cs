@@ -104,8 +104,8 @@ namespace DRAVEVIO.PCM.DRCON
 			}
 			// for each recordingInfo object create a row
 			dataTable.Clear();
-			foreach (IRecordingInformation recordingInfomation in List)
-				recordingInfomation.CreateDataTableRows(dataTable);
+			foreach (IRecordingInformation recordingInformation in List)
+				recordingInformation.CreateDataTableRows(dataTable);
 
 			return dataTable;
 		}
