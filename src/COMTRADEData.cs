@@ -489,8 +489,7 @@ namespace DRAVEVIO.PCM.DRCON
                                                 // the first timestamp is 0 because the time advances
                                                 // after it is written. For 1000 µs intervals, rows
                                                 // 1, 2, 3 carry times 0, 1000, 2000.
-                                                int sequenceID = (int)i + 1;
-                                                tempStr = String.Format("{0,10:G}", sequenceID);
+                                                tempStr = String.Format("{0,10:G}", i + 1);
                                                  sb.Append(tempStr);	
                                                 sb.Append(',');
                                                 tempStr = String.Format("{0,10:G}", (int)(timeStamp + 0.5));
@@ -502,14 +501,14 @@ namespace DRAVEVIO.PCM.DRCON
                                                         AnalogChannel analogChannel = (AnalogChannel)analogChannels[j];
                                                         // Every channel is read at index i, so a channel
                                                         // shorter than the first analog channel throws here.
-                                                        tempStr = string.Format("{0,6:G}", analogChannel.Samples[(int)i]);
+                                                        tempStr = string.Format("{0,6:G}", analogChannel.Samples[i]);
                                                         sb.Append(tempStr);
                                                 }
                                                 for (j = 0; j < digitalChannels.Count; j++)
                                                 {
                                                         sb.Append(',');
                                                         DigitalChannel digitalChannel = (DigitalChannel)digitalChannels[j];
-                                                        sb.Append(digitalChannel.Samples[(int)i]);
+                                                        sb.Append(digitalChannel.Samples[i]);
                                                 }
                                                 sb.Append("\r\n");
                                                 tempStr = sb.ToString();
@@ -554,7 +553,7 @@ namespace DRAVEVIO.PCM.DRCON
 						{
 							AnalogChannel analogChannel = (AnalogChannel)analogChannels[j];
 							//Write sample as 2 bytes regarding its sign.
-							bw.Write ((short)(int)analogChannel.Samples[(int) i]);
+							bw.Write ((short)(int)analogChannel.Samples[i]);
 						}
 						//Write digital values, ...	first we construct a 16 bit digital sample
 						//bits indicate true|false -> 1|0
@@ -565,7 +564,7 @@ namespace DRAVEVIO.PCM.DRCON
 						{
 							// Any nonzero sample counts as a set bit. Channel j maps to bit j mod
 							// 16 of word j / 16.
-							if ((int)((DigitalChannel)digitalChannels[j]).Samples[(int) i] != 0)
+							if ((int)((DigitalChannel)digitalChannels[j]).Samples[i] != 0)
 								digitalSample |= mask;
 							bitCount++;
 							// After 16 bits the word is written and the mask is reset for the next

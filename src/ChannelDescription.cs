@@ -68,14 +68,11 @@ namespace DRAVEVIO.PCM.DRCON
 		/// <returns>This ChannelDescription as a string</returns>
 		public override string ToString() 
 		{
-			string str;
-			
 			// Null phase or component values come out as empty fields, so the line keeps its four
 			// comma-separated positions.
-			str = this.channelNumber + "," + this.channelID + "," + 
+			return this.channelNumber + "," + this.channelID + "," + 
 				this.phaseIdentification + "," + 
 				this.circuitComponent;
-			return str;
 		}
 
 		
@@ -292,12 +289,10 @@ namespace DRAVEVIO.PCM.DRCON
 		/// <returns>This ChannelDescription as a string</returns>
 		public override string ToString() 
 		{
-			string str;
-			
 			// The fields are written in the order the configuration file expects for an analog
 			// channel line, and the line ends with CRLF because getConfigFile appends it without
 			// adding a separator. The numbers take a '.' decimal point whatever the culture.
-			str = base.ToString() + "," + this.unit + 
+			return base.ToString() + "," + this.unit + 
 				"," + this.channelMultiplier.ToString(CultureInfo.InvariantCulture) +
 				"," + this.channelOffset.ToString(CultureInfo.InvariantCulture) + 
 				"," + this.timeSkew.ToString(CultureInfo.InvariantCulture) + "," + this.minValue + 
@@ -305,7 +300,6 @@ namespace DRAVEVIO.PCM.DRCON
 				"," + this.secondaryFactor.ToString(CultureInfo.InvariantCulture) +
 				"," + this.scalingIdentifier + 
 				"\r\n";
-			return str;
 		}
 	}
 }

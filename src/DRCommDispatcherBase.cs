@@ -148,7 +148,7 @@ namespace DRAVEVIO.PCM.DRCON
 			int count;
 			
             // Change decimal formatting from ',' to '.' while the files are made
-            CultureInfo callerCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            CultureInfo callerCulture = Thread.CurrentThread.CurrentCulture;
             CultureInfo ci = (CultureInfo)callerCulture.Clone();
             ci.NumberFormat.NumberDecimalSeparator = ".";
             Thread.CurrentThread.CurrentCulture = ci;
@@ -193,13 +193,12 @@ namespace DRAVEVIO.PCM.DRCON
 				now.Month.ToString("00") + now.Day.ToString("00");
 				
 				//Get the filename
-				string path = this.recordingPath;
 				for (count = 1; count < 100; count++)	//Increment from 1, as default
 				{									//file has number 01
 					candidateName = datePart + count.ToString("00");
 					// Only the .dat file is checked when choosing a name, so an orphaned .cfg or
 					// .inf with the same name gets overwritten.
-					if (!File.Exists (Path.Combine(path,candidateName +
+					if (!File.Exists (Path.Combine(this.recordingPath,candidateName +
 						".dat")))
 					{
 						fileName = candidateName;

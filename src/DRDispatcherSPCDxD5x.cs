@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Text;
 using System.Threading;
 
 using DRAVEVIO.PCM.Communication;
@@ -37,24 +36,24 @@ namespace DRAVEVIO.PCM.DRCON
 		/// <summary>
 		/// Job can consist of at most five PCMParameterDescriptions.
 		/// </summary>
-		protected DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription[] pdata;
+		protected PCMParameterDescription[] pdata;
 
 		/// <summary>
 		/// PCMParameterDescription for V247, buffered since it is used within
 		/// 3 methods.
 		/// </summary>
-		protected DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription pdV247;
+		protected PCMParameterDescription pdV247;
 
 		/// <summary>
 		/// PCMParameterDescription for V248, buffered since it is used within
 		/// 3 methods.
 		/// </summary>
-		protected DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription pdV248;
+		protected PCMParameterDescription pdV248;
 
 		/// <summary>
 		/// Holds the current parameter to read date from.
 		/// </summary>
-		protected DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription currentParameter;
+		protected PCMParameterDescription currentParameter;
 
 		/// <summary>
 		/// Both register descriptions are built once so that readReady can tell which one is
@@ -63,8 +62,8 @@ namespace DRAVEVIO.PCM.DRCON
 		public DRDispatcherSPCDxD5x()
 			: base()
 		{
-			pdV247 = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V247");
-			pdV248 = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V248");
+			pdV247 = new PCMParameterDescription("V247");
+			pdV248 = new PCMParameterDescription("V248");
 		}
 
 		public override bool IsNumberOfRecordingsAvailable(DRState state)
@@ -157,14 +156,14 @@ namespace DRAVEVIO.PCM.DRCON
 			if (idList.Count != 1 || (int)idList[0] != 1)
 				return;
 
-			pdata = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription[1];
-			pdata[0] = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V246", "0");
+			pdata = new PCMParameterDescription[1];
+			pdata[0] = new PCMParameterDescription("V246", "0");
 
 			// Handlers are cleared so that this write completes without starting the upload
 			// callbacks.
 			cw.PCMParameterJobReadyEventHandler = null;
 			cw.PCMParameterJobStatusEventHandler = null;
-			cw.StartParameterWriteJob(pdata, DRAVEVIO.PCM.PCMInterfaces.Communication.ParameterJobControl.Wait);
+			cw.StartParameterWriteJob(pdata, ParameterJobControl.Wait);
 		}
 
 		protected virtual void defineChannels()
@@ -259,7 +258,6 @@ namespace DRAVEVIO.PCM.DRCON
 			// valid.
 			int sign     = sample & 0x0400;
 			int mantis   = sample & 0x03ff;
-			int linSample;
 			double temp;
 
 			// decode sample
@@ -267,7 +265,7 @@ namespace DRAVEVIO.PCM.DRCON
 			{
 				// Positive value: 2^(e-24) * (1 + m/1024) * 1000. For example e=24 and m=512 gives
 				// 1.5 * 1000 = 1500, and 1500.5 truncates to 1500.
-				temp = Math.Pow(2, (double)(exponent - 24))
+				temp = Math.Pow(2, exponent - 24)
 					* (1 + ((double)mantis) / 1024)
 					* SCALING_FACTOR;
 				// The cast to int truncates toward zero, so adding 0.5 rounds positive values to
@@ -278,7 +276,7 @@ namespace DRAVEVIO.PCM.DRCON
 			{
 				// Negative value: the mantissa is offset by -2, so e=24 and m=512 gives -1.5 *
 				// 1000 = -1500.
-				temp = Math.Pow(2, (double)(exponent - 24))
+				temp = Math.Pow(2, exponent - 24)
 					* (-2 + ((double)mantis) / 1024)
 					* SCALING_FACTOR;
 				// Subtracting 0.5 here makes truncation toward zero round negative values to the
@@ -286,8 +284,7 @@ namespace DRAVEVIO.PCM.DRCON
 				temp -= 0.5; // to round down
 			}
 
-			linSample = (int)temp;
-			return linSample;
+			return (int)temp;
 		}
 
 		public void Upload()
@@ -311,7 +308,7 @@ namespace DRAVEVIO.PCM.DRCON
 		protected void readInformation()
 		{
 			// prepare job
-			pdata = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription[5];
+			pdata = new PCMParameterDescription[5];
 			// The index order here is relied on by readInformationReady: 0=V248, 1=V180, 2=V181,
 			// 3=V246, 4=V245.
 			pdata[0] = pdV248;	// trigger date
@@ -363,13 +360,13 @@ namespace DRAVEVIO.PCM.DRCON
 					V245 = Int32.Parse((string)data[4].Value);
 					// V245 * 40 / fs is the pre-trigger duration in seconds. For example V245=101
 					// at 2020 Hz gives 2 s. TimeStamp.subtract documents a range of under 60 s.
-					startTime.subtract((decimal)(double)(V245 * TASK_SAMPLES/fs));
+					startTime.subtract((decimal)(V245 * TASK_SAMPLES/fs));
 					comtrade.DataValueTimeStamp = startTime;
 
 					cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(readReady);
 					// The single-element array is then reused for each data read and for the final
 					// V246 write.
-					pdata = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription[1];
+					pdata = new PCMParameterDescription[1];
 					readParameter();
 				}
 				else
@@ -385,10 +382,10 @@ namespace DRAVEVIO.PCM.DRCON
 		/// </summary>
 		protected void restartReading()
 		{
-			pdata = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription[1];
+			pdata = new PCMParameterDescription[1];
 			// Per the method summary, writing "2" to V246 clears earlier samples and restarts the
 			// reading.
-			pdata[0] = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V246", "2");
+			pdata[0] = new PCMParameterDescription("V246", "2");
 			cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(restartReadingReady);
 			cw.StartParameterWriteJob(pdata, ParameterJobControl.Wait);
 		}
@@ -453,7 +450,7 @@ namespace DRAVEVIO.PCM.DRCON
 		protected void removeRecording()
 		{
 			// Per the DeleteRecordings remark, writing V246=0 removes the single stored recording.
-			pdata[0] = new DRAVEVIO.PCM.PCMInterfaces.Communication.PCMParameterDescription("V246", "0");
+			pdata[0] = new PCMParameterDescription("V246", "0");
 			cw.PCMParameterJobReadyEventHandler = new PCMParameterJobReadyEvent(removeRecordingReady);
 			cw.StartParameterWriteJob(pdata, ParameterJobControl.Wait);
 		}
@@ -477,7 +474,7 @@ namespace DRAVEVIO.PCM.DRCON
 		protected void decodeInformation(string str)
 		{
 			TimeStamp dateTime;
-			UInt16 flags, df;
+			UInt16 flags;
 			int i, startPos;
 			string[] values;
 			char[] sep = {'-', ' ', '.', ';'};
@@ -497,12 +494,11 @@ namespace DRAVEVIO.PCM.DRCON
 				+ Int32.Parse(values[6])/(decimal)SCALING_FACTOR;
 			flags = UInt16.Parse(values[7],
 				System.Globalization.NumberStyles.HexNumber);
-			df = 1;
 			startPos = -1;
 			// Leaves the highest set bit. For example 0x0012 gives startPos 4. A value of 0 leaves
 			// TriggeringChannelD unchanged.
 			for (i = 0; i < 16 ; i++)
-				if (((df << i) & flags) != 0)
+				if (((1 << i) & flags) != 0)
 					startPos = i;
 			if (startPos != -1)
 				// at least one direct trip contact was set between fault
@@ -525,25 +521,22 @@ namespace DRAVEVIO.PCM.DRCON
 		/// hexadecimal format, e.g. 0xABCD</param>
 		protected void decodeData(string str)
 		{
-			StringBuilder temp = new StringBuilder(str);
 			int i, pos;
 			short sample;
-			int linSample;
 
 			pos = 0;
 			for (i = 0; i < analogChannelCount; i++)
 			{
 				// Each sample takes four hexadecimal characters. The string must hold at least
-				// analogChannelCount+1 of them, or ToString throws.
-				sample = Int16.Parse(temp.ToString(pos, 4),
+				// analogChannelCount+1 of them, or Substring throws.
+				sample = Int16.Parse(str.Substring(pos, 4),
 					System.Globalization.NumberStyles.HexNumber);
-				linSample = convertSample(sample); // sample
 				// AddAnalogSample takes the 0-based index into the channel list.
-				comtrade.AddAnalogSample(i, linSample);
+				comtrade.AddAnalogSample(i, convertSample(sample));
 				pos += 4;
 			}
 			// digital sample
-			decodeDigitalSample(Int16.Parse(temp.ToString(pos, 4),
+			decodeDigitalSample(Int16.Parse(str.Substring(pos, 4),
 				System.Globalization.NumberStyles.HexNumber));
 		}
 	}

@@ -16,7 +16,7 @@ namespace DRAVEVIO.PCM.DRCON
 		/// The communication wrapper instance used for the IED in its current state.
 		/// This information is availabe in the navigator selected IED.
 		/// </remarks>
-		public DRAVEVIO.PCM.Communication.PCMCommunicationWrapper CommunicationWrapper
+		public PCMCommunicationWrapper CommunicationWrapper
 		{
 			get
 			{
@@ -28,7 +28,7 @@ namespace DRAVEVIO.PCM.DRCON
 			}
 		}
 
-		private DRAVEVIO.PCM.Communication.PCMCommunicationWrapper cw = null;
+		private PCMCommunicationWrapper cw = null;
 
 		/// <summary>
 		/// Gets navigator structure object.
@@ -38,7 +38,7 @@ namespace DRAVEVIO.PCM.DRCON
 		/// is currently subject of this plug-in.
 		/// It provides information about configuration of the IED as well as IED state information stored in IED user settings.
 		/// </remarks>
-		public DRAVEVIO.PCM.PCMInterfaces.IPCMNavigatorStructureObject NavigatorStructureObject
+		public IPCMNavigatorStructureObject NavigatorStructureObject
 		{
 			get
 			{
@@ -50,7 +50,7 @@ namespace DRAVEVIO.PCM.DRCON
 			}
 		}
 
-		private DRAVEVIO.PCM.PCMInterfaces.IPCMNavigatorStructureObject nso = null;
+		private IPCMNavigatorStructureObject nso = null;
 
 		/// <summary>
 		/// Nothing is set up here; callers must assign both properties before the state is used.

@@ -25,11 +25,8 @@ namespace DRAVEVIO.PCM.DRCON
 
 		public override string ToString() 
 		{
-			string str;
-			
 			// Each digital line ends with CRLF because getConfigFile appends it as it is.
-			str = base.ToString() + "," + this.normalState + "\r\n";
-			return str;
+			return base.ToString() + "," + this.normalState + "\r\n";
 		}
 	}
 }

@@ -13,8 +13,8 @@ namespace DRAVEVIO.PCM.DRCON
 		/// <summary>
 		/// Called once on the first element to define the schema before any rows are added.
 		/// </summary>
-		void CreateDataTableColumns(System.Data.DataTable dataTable);
+		void CreateDataTableColumns(DataTable dataTable);
 
-		void CreateDataTableRows(System.Data.DataTable dataTable);
+		void CreateDataTableRows(DataTable dataTable);
 	}
 }

@@ -160,13 +160,12 @@ namespace DRAVEVIO.PCM.DRCON
 
 		public override string ToString()
 		{
-			string buffer = day + "/"
+			return day + "/"
 				+ month + "/"
 				+ year + ","
 				+ hour.ToString("00") + ":"
 				+ minutes.ToString("00") + ":"
 				+ seconds.ToString("00.000000", CultureInfo.InvariantCulture) + "\r\n";
-			return buffer;
 		}
 	}
 }
