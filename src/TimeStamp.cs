@@ -124,15 +124,15 @@ namespace DRAVEVIO.PCM.DRCON
 			// 10,000,000 ticks).
 			DateTime clock = new DateTime(Year, Month, Day, Hour, Minutes, 0);
 			long sub = clock.Ticks;
-			sub += (long)(seconds * 10000000);
-			sub -= (long)(s * 10000000);
+			sub += (long)(seconds * TimeSpan.TicksPerSecond);
+			sub -= (long)(s * TimeSpan.TicksPerSecond);
 			// Keeps the fraction of a second that DateTime.Second would drop. For 10.25 s minus
 			// 2.5 s the rest is 7,500,000, giving 7.75 s.
-			long rest = sub % 10000000;
+			long rest = sub % TimeSpan.TicksPerSecond;
 			// Crossing a minute, hour or day boundary is handled by DateTime, but a result before
 			// year 1 throws.
 			clock = new DateTime(sub);
-			seconds = clock.Second + (decimal)rest/10000000;
+			seconds = clock.Second + (decimal)rest/TimeSpan.TicksPerSecond;
 			minutes = clock.Minute;
 			hour = clock.Hour;
 			day = clock.Day;
