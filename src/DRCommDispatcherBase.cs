@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using System.Collections;
 using System.Threading;
-using System.Globalization;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Parameters;
 using DRAVEVIO.PCM.Communication;
@@ -147,12 +146,6 @@ namespace DRAVEVIO.PCM.DRCON
 			DateTime now;
 			int count;
 			
-            // Change decimal formatting from ',' to '.' while the files are made
-            CultureInfo callerCulture = Thread.CurrentThread.CurrentCulture;
-            CultureInfo ci = (CultureInfo)callerCulture.Clone();
-            ci.NumberFormat.NumberDecimalSeparator = ".";
-            Thread.CurrentThread.CurrentCulture = ci;
-
 			//Get the done files
 			new PCMToolMessage("Save entered, getting files", Category.Debug);
 
@@ -166,7 +159,6 @@ namespace DRAVEVIO.PCM.DRCON
 			datafile = this.comtrade.getDataFile();
 			configFile = this.comtrade.getConfigFile();
 			infoFile = this.comtrade.GetInfoFile();
-			Thread.CurrentThread.CurrentCulture = callerCulture;
 			
 			//Tell us if this did not work...
 			if ((datafile != null) && (configFile != null) && (infoFile != null))
